@@ -137,7 +137,7 @@ namespace GoPxLSdk
         {
             var other = obj as GoPoint3d16s;
             // An instance of a derived type also counts as equal if its coordinates match.
-            return other != null &&
+            return (object)other != null &&
                    X == other.X &&
                    Y == other.Y &&
                    Z == other.Z;
@@ -184,7 +184,7 @@ namespace GoPxLSdk
         public override bool Equals(object obj)
         {
             var other = obj as GoPoint3d32f;
-            return other != null &&
+            return (object)other != null &&
                    X == other.X &&
                    Y == other.Y &&
                    Z == other.Z;
@@ -231,7 +231,7 @@ namespace GoPxLSdk
         public override bool Equals(object obj)
         {
             var other = obj as GoPoint3d64f;
-            return other != null &&
+            return (object)other != null &&
                    X == other.X &&
                    Y == other.Y &&
                    Z == other.Z;

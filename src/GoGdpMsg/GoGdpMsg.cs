@@ -244,46 +244,4 @@ namespace GoPxLSdk.GoGdpMsg
             }
         }
     }
-
-    /// <summary>
-    /// A profile message has the common header followed by a second block of scan settings.
-    /// </summary>
-    public abstract class GoGdpProfileBase : GoGdpMsg
-    {
-        public float Exposure { get; internal set; }
-        public uint Width { get; internal set; } = 0;
-        public uint IntensityWidth { get; internal set; } = 0;
-        public GoPoint3d64f Resolution { get; internal set; } = new GoPoint3d64f(0, 0, 0);
-        public GoPoint3d64f Offset { get; internal set; } = new GoPoint3d64f(0, 0, 0);
-
-        protected GoGdpProfileBase(MessageType type) : base(type)
-        { }
-
-        internal override void Deserialize(GoBinaryReader serializer) {
-            base.Deserialize(serializer);
-
-            // The scan settings block is read only after the common header block has been closed
-            // by base.Deserialize.
-            serializer.BeginRead<ushort>(true);
-            try
-            {
-                this.Width = serializer.ReadUInt32();
-                this.IntensityWidth = serializer.ReadUInt32();
-                // Only the X and Z parts of resolution and offset are on the wire, and Y is set to
-                // 0. For example, x 0.05 and z 0.01 give Resolution (0.05, 0, 0.01).
-                double x = serializer.ReadDouble();
-                double z = serializer.ReadDouble();
-                this.Resolution = new GoPoint3d64f(x, 0, z);
-                double xOffset = serializer.ReadDouble();
-                double zOffset = serializer.ReadDouble();
-                this.Offset = new GoPoint3d64f(xOffset, 0, zOffset);
-                // Exposure is the last field of the block and is read as a 32-bit float.
-                this.Exposure = serializer.ReadSingle();
-            }
-            finally
-            {
-            serializer.EndRead(false);
-            }
-        }
-    }
 }

@@ -72,10 +72,10 @@ namespace GoPxLSdk.GoGdpMsg
             BayerGR12p = (int)ColorType.Mono | (int)PixelSize.Size_12_Bit | 0x0057,
             BayerRG12p = (int)ColorType.Mono | (int)PixelSize.Size_12_Bit | 0x0059,
             BayerGB12p = (int)ColorType.Mono | (int)PixelSize.Size_12_Bit | 0x0055,
-            BayerGR16 = (int)ColorType.Mono | (int)PixelSize.Size_12_Bit | 0x002E,
-            BayerRG16 = (int)ColorType.Mono | (int)PixelSize.Size_12_Bit | 0x002F,
-            BayerGB16 = (int)ColorType.Mono | (int)PixelSize.Size_12_Bit | 0x0030,
-            BayerBG16 = (int)ColorType.Mono | (int)PixelSize.Size_12_Bit | 0x0031,
+            BayerGR16 = (int)ColorType.Mono | (int)PixelSize.Size_16_Bit | 0x002E,
+            BayerRG16 = (int)ColorType.Mono | (int)PixelSize.Size_16_Bit | 0x002F,
+            BayerGB16 = (int)ColorType.Mono | (int)PixelSize.Size_16_Bit | 0x0030,
+            BayerBG16 = (int)ColorType.Mono | (int)PixelSize.Size_16_Bit | 0x0031,
             BayerBG12p = (int)ColorType.Mono | (int)PixelSize.Size_12_Bit | 0x0053,
             /// <summary>
             /// Worked example: Rgb8 = 0x02000000 | 0x00180000 | 0x0014 = 0x02180014. Its size byte

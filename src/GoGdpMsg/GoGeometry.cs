@@ -90,6 +90,55 @@ namespace GoPxLSdk.GoGdpMsg
 
 
     /// <summary>
+    /// GoPointSet represents a set of points drawn with one size and one color.
+    /// </summary>
+    public class GoPointSet
+    {
+        /// <summary>
+        /// Gets the point size
+        /// </summary>
+        public float Size { get; private set; }
+
+        /// <summary>
+        /// Gets the point color
+        /// </summary>
+        public uint Color { get; private set; }
+
+        /// <summary>
+        /// Gets the points of the point set
+        /// </summary>
+        public IReadOnlyList<GoPoint3d32f> Points => _pointsList;
+        readonly List<GoPoint3d32f> _pointsList = new List<GoPoint3d32f>();
+
+        /// <summary>
+        /// As for GoLineSet, the header fields sit inside a length-prefixed block and the points
+        /// follow that block, three floats each.
+        /// </summary>
+        internal void Deserialize(GoBinaryReader reader)
+        {
+            ushort pointsCount;
+            reader.BeginRead<ushort>(true);
+            try
+            {
+                Size = reader.ReadSingle();
+                Color = reader.ReadUInt32();
+                pointsCount = reader.ReadUInt16();
+            }
+            finally
+            {
+                reader.EndRead(false);
+            }
+
+            _pointsList.Clear();
+            for (int i = 0; i < pointsCount; i++)
+            {
+                _pointsList.Add(reader.ReadGoPoint3d32f());
+            }
+        }
+    }
+
+
+    /// <summary>
     /// Base type for regions. Type is fixed by each subclass constructor, so callers can branch on
     /// it without type tests.
     /// </summary>
