@@ -1,6 +1,6 @@
 // A stand-in for the sensor system's control service, for running the library on this machine.
 // It is not the device: it answers the requests that GoSystem and GoRestClient send, from the
-// resources in a JSON file, on 127.0.0.1 only.
+// resources in a JSON file, on 127.0.0.1 only, and serves rendering data sets on the data port.
 using System;
 using System.IO;
 using System.Threading;

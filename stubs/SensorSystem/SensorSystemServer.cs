@@ -1,5 +1,6 @@
 // Part of the stand-in for the sensor system (see Program.cs): not the device.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -13,7 +14,8 @@ namespace SensorSystem
     /// <summary>
     /// Serves the control port: each message is a uint size that counts itself, then a MessagePack
     /// map. A read returns the stored payload of a path, an update writes the payload's keys into
-    /// it, and the start and stop calls set the run state of /system.
+    /// it, and the start and stop calls set the run state of /system. While the system runs, each
+    /// client of the data port gets one data set a second, built from the "rendering" entry.
     /// </summary>
     public class SensorSystemServer : IDisposable
     {
@@ -21,8 +23,14 @@ namespace SensorSystem
         private const int StatusNotFound = -999;
         private const int StatusCommand = -998;
 
+        private const string DataPortPath = "/controls/gocator";
+
         private readonly JObject _resources;
+        private readonly List<TcpClient> _dataClients = new List<TcpClient>();
         private TcpListener _controlListener;
+        private TcpListener _dataListener;
+        private ulong _dataSetId;
+        private volatile bool _stopped;
 
         public SensorSystemServer(JObject resources)
         {
@@ -39,11 +47,64 @@ namespace SensorSystem
             _controlListener = new TcpListener(IPAddress.Loopback, controlPort);
             _controlListener.Start();
             StartThread(() => Accept(_controlListener, ServeControl));
+
+            _dataListener = new TcpListener(IPAddress.Loopback, (int)_resources[DataPortPath]["serverPort"]);
+            _dataListener.Start();
+            StartThread(() => Accept(_dataListener, client => { lock (_dataClients) _dataClients.Add(client); }));
+            StartThread(SendData);
         }
 
         public void Dispose()
         {
+            _stopped = true;
             _controlListener?.Stop();
+            _dataListener?.Stop();
+            lock (_dataClients)
+            {
+                _dataClients.ForEach(client => client.Dispose());
+                _dataClients.Clear();
+            }
+        }
+
+        private void SendData()
+        {
+            while (!_stopped)
+            {
+                Thread.Sleep(1000);
+                lock (_dataClients)
+                {
+                    if (_dataClients.Count == 0)
+                    {
+                        continue;
+                    }
+                }
+
+                byte[] message;
+                lock (_resources)
+                {
+                    if ((string)_resources["/system"]["runState"] != "Running")
+                    {
+                        continue;
+                    }
+                    message = RenderingMessage.Write(_resources["rendering"] as JObject, ++_dataSetId);
+                }
+
+                lock (_dataClients)
+                {
+                    foreach (var client in _dataClients.ToArray())
+                    {
+                        try
+                        {
+                            client.GetStream().Write(message, 0, message.Length);
+                        }
+                        catch (Exception e) when (e is IOException || e is ObjectDisposedException || e is InvalidOperationException)
+                        {
+                            client.Dispose();
+                            _dataClients.Remove(client);
+                        }
+                    }
+                }
+            }
         }
 
         private static void StartThread(ThreadStart run)

@@ -52,7 +52,7 @@ namespace GoPxLSdk.Tests
         /// A rendering message as the data port sends it, with each graphics kind once (labels
         /// twice) and a point set header that writeShortPointSet cuts before its point count.
         /// </summary>
-        private static byte[] Rendering(bool writeShortPointSet = false)
+        internal static byte[] Rendering(bool writeShortPointSet = false)
         {
             var stream = new MemoryStream();
             var w = new GoBinaryWriter(stream);

@@ -1,7 +1,9 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using GoPxLSdk.GoGdpMsg;
 using Newtonsoft.Json.Linq;
 using SensorSystem;
 using Xunit;
@@ -104,6 +106,43 @@ namespace GoPxLSdk.Tests
                 var e = Assert.Throws<GoRequestException>(() => system.Client().Read("/no/such/path").CheckResponse());
                 Assert.Equal(GoStatus.ErrorNotFound, e.Response.Status);
                 Assert.Equal("/no/such/path", e.Response.Path);
+            }
+        }
+
+        [Fact]
+        public void DataSetHoldsTheRenderingOfTheResourceFile()
+        {
+            using (var system = _standIn.Connect())
+            using (var data = new GoGdpClient())
+            {
+                data.Connect(IPAddress.Loopback, system.GdpPort());
+                system.Start();
+                try
+                {
+                    var rendering = Assert.IsType<GoGdpRendering>(Assert.Single(data.ReceiveData()));
+                    Assert.True(rendering.IsLastMsg);
+                    Assert.Equal("Rendering", rendering.DataSourceId);
+
+                    var g = rendering.Graphics;
+                    Assert.Equal(16u, g.PointSetAt(0).Color);
+                    Assert.Equal(new GoPoint3d32f(1, 2, 3), Assert.Single(g.PointSetAt(0).Points));
+                    Assert.True(g.LineSetAt(0).HasStartPointArrow);
+                    Assert.Equal(new GoPoint3d32f(7, 8, 9), g.LineSetAt(0).Points[1]);
+                    Assert.Equal(new[] { RegionType.Region3d, RegionType.ProfileRegion2d, RegionType.SurfaceRegion2d }, g.RegionSet.Select(r => r.Type));
+                    Assert.Equal(6, ((Region3d)g.RegionAt(0)).Height);
+                    Assert.Equal(5, ((ProfileRegion2d)g.RegionAt(1)).AngleY);
+                    Assert.Equal(9, ((SurfaceRegion2d)g.RegionAt(2)).Length);
+                    Assert.Equal(new GoPoint3d32f(0, 1, 0), Assert.Single(g.PlaneSet).Normal);
+                    Assert.Equal(18u, Assert.Single(g.RaySet).Color);
+                    var label = Assert.Single(g.LabelSet);
+                    Assert.Equal("Peak", label.Text);
+                    Assert.Equal(GoLabel.AlignmentType.BOTTOM_RIGHT, label.Alignment);
+                    Assert.Equal(new GoPoint3d64f(4, 5, 6), Assert.Single(g.PositionSet).Position);
+                }
+                finally
+                {
+                    system.Stop();
+                }
             }
         }
 
