@@ -147,6 +147,25 @@ namespace GoPxLSdk.Tests
         }
 
         [Fact]
+        public void OpenRequestFailsWhenTheClientDisconnects()
+        {
+            var silent = new TcpListener(IPAddress.Loopback, 0);
+            silent.Start();
+            try
+            {
+                var client = new GoRestClient();
+                client.Connect(IPAddress.Loopback, (ushort)((IPEndPoint)silent.LocalEndpoint).Port);
+                var transaction = client.Read("/system");
+                client.Disconnect();
+                Assert.Contains("disconnected", Assert.Throws<GoChannelException>(() => transaction.CheckResponse(5000)).Message);
+            }
+            finally
+            {
+                silent.Stop();
+            }
+        }
+
+        [Fact]
         public void ConnectWithNoSystemListeningThrows()
         {
             var system = new GoSystem(IPAddress.Loopback, StandInSystem.FreePort());
