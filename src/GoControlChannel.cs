@@ -69,16 +69,16 @@ namespace GoPxLSdk
 			Disconnect();
 
 			var client = new TcpClient(address.AddressFamily);
+			bool inTime;
 			try {
-				if (!client.ConnectAsync(address, port).Wait(TimeSpan.FromTicks(connectionTimeout * 10L))) {
-					throw new GoChannelException($"No connection to {address}:{port} within the timeout.");
-				}
+				inTime = client.ConnectAsync(address, port).Wait(TimeSpan.FromTicks(connectionTimeout * 10L));
 			} catch (AggregateException e) {
 				client.Dispose();
 				throw new GoChannelException($"No connection to {address}:{port}: {e.InnerException?.Message}");
-			} catch (GoChannelException) {
+			}
+			if (!inTime) {
 				client.Dispose();
-				throw;
+				throw new GoChannelException($"No connection to {address}:{port} within the timeout.");
 			}
 
 			_client = client;

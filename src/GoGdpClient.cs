@@ -14,6 +14,8 @@ namespace GoPxLSdk
     /// </summary>
     public class GoGdpClient : IDisposable
     {
+        private const string TIMEOUT_MESSAGE = "No data set was received within the timeout.";
+
         private TcpClient _client;
 
         public bool IsConnected => _client != null && _client.Connected;
@@ -65,7 +67,7 @@ namespace GoPxLSdk
             {
                 if (timer.IsExpired)
                 {
-                    throw new GoChannelException("No data set was received within the timeout.");
+                    throw new GoChannelException(TIMEOUT_MESSAGE);
                 }
                 _client.ReceiveTimeout = (int)Math.Max(1, timer.Remaining);
 
@@ -82,7 +84,7 @@ namespace GoPxLSdk
                 }
                 catch (IOException e) when (e.InnerException is SocketException se && se.SocketErrorCode == SocketError.TimedOut)
                 {
-                    throw new GoChannelException("No data set was received within the timeout.");
+                    throw new GoChannelException(TIMEOUT_MESSAGE);
                 }
                 catch (IOException e)
                 {
