@@ -118,7 +118,8 @@ namespace GoPxLSdk
                 read = headerSize;
             }
 
-            _sectionStack.Push(new ReadSection { HeaderSize = headerSize, Size = size, Read = read });
+            // HeaderSize is the part of Size that is the prefix, so none without includeSize.
+            _sectionStack.Push(new ReadSection { HeaderSize = includeSize ? headerSize : 0, Size = size, Read = read });
         }
 
         /// <summary>
@@ -172,8 +173,7 @@ namespace GoPxLSdk
                 // The inner prefix was already charged to the outer section when BeginRead read
                 // it, so only the body is added. With includeSize, Size already counts the prefix
                 // and HeaderSize is subtracted; for example a uint prefix of 20 adds 16. Without
-                // includeSize the prefix is not part of Size, so this adds HeaderSize too few
-                // bytes.
+                // includeSize HeaderSize is 0 and the whole Size is added.
                 existing.Read += section.Size - section.HeaderSize;
             }
         }
@@ -308,12 +308,12 @@ namespace GoPxLSdk
                 remainingBytesInSection = section.Size - section.Read;
             }
 
-            int sizeOfStringTerminator = sizeof(char);
+            // The UTF-8 terminator is one zero byte.
+            int sizeOfStringTerminator = sizeof(byte);
             StringBuilder sb = new StringBuilder();
-            // This counter only grows from here, so it can go negative only if the section was
-            // already overdrawn on entry; each char is charged one byte to the section whatever
-            // its encoded size.
-            remainingBytesInSection += sizeOfStringTerminator; // Start off assuming the current buffer has an extra one-char "padding"
+            // This counter drops by one before each char is read and throws once it goes
+            // negative; each char is charged one byte to the section whatever its encoded size.
+            remainingBytesInSection -= sizeOfStringTerminator; // Take the byte of the char about to be read
             if (remainingBytesInSection < 0)
             {
                 throw new ArgumentOutOfRangeException(null, "Attempted to read data that exceeds the available open section of the reader.");
@@ -330,7 +330,7 @@ namespace GoPxLSdk
                 // Record the character we just read
                 sb.Append(ch);
 
-                remainingBytesInSection += sizeOfStringTerminator;// Allow one more character to be read on the next iteration
+                remainingBytesInSection -= sizeOfStringTerminator;// Take the byte of the next character
                 if (remainingBytesInSection < 0)
                 {
                     throw new ArgumentOutOfRangeException(null, "Attempted to read data that exceeds the available open section of the reader.");
@@ -376,12 +376,16 @@ namespace GoPxLSdk
             return base.ReadSByte();
         }
 
+        /// <summary>
+        /// As in ReadChars and ReadString, the char is charged one byte, its UTF-8 size when it is
+        /// ASCII.
+        /// </summary>
         public override char ReadChar()
         {
             ReadSection section = GetSection();
             if (section != null)
             {
-                int requiredBytes = sizeof(char);
+                int requiredBytes = sizeof(byte);
                 if (section.Read + requiredBytes > section.Size)
                 {
                     throw new ArgumentOutOfRangeException(null, "Attempted to read data that exceeds the available open section of the reader.");

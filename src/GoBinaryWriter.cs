@@ -198,7 +198,9 @@ namespace GoPxLSdk
                 Type = type;
                 IncludeSize = includeSize;
 
-                // Leaves room for the prefix, so body writes start just after it.
+                // Leaves room for the prefix, so body writes start just after it; the length is
+                // set as well, so a section with no body still holds its prefix.
+                BaseStream.SetLength(SizeOfType(this));
                 BaseStream.Seek(SizeOfType(this), SeekOrigin.Begin);
             }
 

@@ -133,5 +133,42 @@ namespace GoPxLSdk.Tests
             var reader = new GoBinaryReader(new MemoryStream(Rendering(writeShortPointSet: true)));
             Assert.Throws<ArgumentOutOfRangeException>(() => new GoGdpRendering().Deserialize(reader));
         }
+
+        [Fact]
+        public void SectionsAreChargedWhatTheirReadsTake()
+        {
+            var stream = new MemoryStream();
+            var w = new GoBinaryWriter(stream);
+            w.BeginWrite<ushort>(true);
+            w.EndWrite();
+            w.BeginWrite<ushort>(false);
+            w.EndWrite();
+            Assert.Equal(new byte[] { 2, 0, 0, 0 }, stream.ToArray());
+
+            w.BeginWrite<ushort>(true);
+            w.BeginWrite<ushort>(false);
+            w.Write((short)1); w.Write((short)2); w.Write((short)3);
+            w.EndWrite();
+            w.Write('a');
+            w.Write("bc");
+            w.EndWrite();
+            w.BeginWrite<ushort>(true);
+            w.Write("de", false);
+            w.EndWrite();
+            w.Write("f");
+
+            var reader = new GoBinaryReader(new MemoryStream(stream.ToArray(), 4, (int)stream.Length - 4));
+            reader.BeginRead<ushort>(true);
+            reader.BeginRead<ushort>(false);
+            Assert.Equal(new GoPoint3d16s(1, 2, 3), reader.ReadGoPoint3d16s());
+            reader.EndRead();
+            Assert.Equal('a', reader.ReadChar());
+            Assert.Equal("bc", reader.ReadString());
+            Assert.True(reader.IsReadCompleted);
+            reader.EndRead(true);
+            // A string with no terminator before its section's end is not read past it.
+            reader.BeginRead<ushort>(true);
+            Assert.Throws<ArgumentOutOfRangeException>(() => reader.ReadString());
+        }
     }
 }
