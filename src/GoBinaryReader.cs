@@ -308,12 +308,12 @@ namespace GoPxLSdk
                 remainingBytesInSection = section.Size - section.Read;
             }
 
-            // The UTF-8 terminator is one zero byte.
-            int sizeOfStringTerminator = sizeof(byte);
+            // Each char, the zero terminator too, is charged one byte.
+            int bytesPerChar = sizeof(byte);
             StringBuilder sb = new StringBuilder();
             // This counter drops by one before each char is read and throws once it goes
             // negative; each char is charged one byte to the section whatever its encoded size.
-            remainingBytesInSection -= sizeOfStringTerminator; // Take the byte of the char about to be read
+            remainingBytesInSection -= bytesPerChar; // Take the byte of the char about to be read
             if (remainingBytesInSection < 0)
             {
                 throw new ArgumentOutOfRangeException(null, "Attempted to read data that exceeds the available open section of the reader.");
@@ -330,7 +330,7 @@ namespace GoPxLSdk
                 // Record the character we just read
                 sb.Append(ch);
 
-                remainingBytesInSection -= sizeOfStringTerminator;// Take the byte of the next character
+                remainingBytesInSection -= bytesPerChar;// Take the byte of the next character
                 if (remainingBytesInSection < 0)
                 {
                     throw new ArgumentOutOfRangeException(null, "Attempted to read data that exceeds the available open section of the reader.");

@@ -199,7 +199,7 @@ namespace GoPxLSdk.GoGdpMsg
             // This relies on native codes being exactly 0 to 6. Every composite code has a
             // ColorType bit set, which puts it far above 6. A native format added after BGR_8BPC
             // would need this bound raised.
-            return (uint)type <= 0x06; // GoGdpPixelFormat.FormatType.BGR_8BPC
+            return (uint)type <= (uint)FormatType.BGR_8BPC;
         }
 
 
