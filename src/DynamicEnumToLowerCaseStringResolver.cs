@@ -56,7 +56,7 @@ namespace GoPxLSdk
 					}
 				} else {
 					if (ti.IsEnum) {
-						Formatter = (IMessagePackFormatter<T>)(object)new EnumAsLowerCaseStringFormatter<T>();
+						Formatter = new EnumAsLowerCaseStringFormatter<T>();
 					}
 				}
 			}
