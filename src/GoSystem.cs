@@ -38,8 +38,7 @@ namespace GoPxLSdk
 		/// </summary>
 		public ushort GdpPort() {
 			var response = _rest.Read(GDP_RESOURCE_PATH_ROOT).GetResponse(GDP_TIMEOUT_MSEC);
-			var serverPort = response.Payload[GDP_RESOURCE_PORT_KEY].ToObject<ushort>();
-			return serverPort;
+			return response.Payload[GDP_RESOURCE_PORT_KEY].ToObject<ushort>();
 		}
 
 		public bool IsConnected => _rest.IsConnected;
@@ -110,8 +109,7 @@ namespace GoPxLSdk
 		{
 			// The payload must contain runState. Each of these reads blocks for up to 15 s.
 			var response = _rest.Read(SYSTEM_RESOURCE_PATH_ROOT).GetResponse(RUNNING_STATE_TIMEOUT_MSEC);
-			var state = response.Payload[SYSTEM_RESOURCE_RUNSTATE_KEY].ToObject<State>();
-			return state;
+			return response.Payload[SYSTEM_RESOURCE_RUNSTATE_KEY].ToObject<State>();
 		}
 
 		public void EnableQuickEdit() {
@@ -142,8 +140,7 @@ namespace GoPxLSdk
 		/// sensors each can take 1 + 2 + 4 + 8 = 15 requests.
 		/// </summary>
 		public string SensorPath(string serialNum) {
-			const string enginesPath = SCAN_RESOURCE_PATH_ENGINES;
-			var enginePaths = GetChildPaths(enginesPath);
+			var enginePaths = GetChildPaths(SCAN_RESOURCE_PATH_ENGINES);
 			foreach (var enginePath in enginePaths) {
 				var scannersPath = enginePath + SCAN_RESOURCE_SUBPATH_SCANNERS;
 				var scannerPaths = GetChildPaths(scannersPath);
