@@ -46,7 +46,7 @@ namespace GoPxLSdk
 		public byte[] Gateway;
 		public uint ControlPort;
 		public uint UpgradePort;
-		public uint HeathPort;
+		public uint HealthPort;
 		public uint DataPort;
 		public uint WebPort;
 	};
@@ -87,6 +87,6 @@ namespace GoPxLSdk
 		[MarshalAs(UnmanagedType.ByValArray, SizeConst = 4)]
 		public byte[] Reserved3;
 		[MarshalAs(UnmanagedType.ByValArray, SizeConst = 4)]
-		public byte[] Reserve4;
+		public byte[] Reserved4;
 	};
 }
